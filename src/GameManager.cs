@@ -293,6 +293,7 @@ public class GameManager : MonoBehaviour
             }
         }
 
+        SetupGame ();
     }
 
     void Init ()
@@ -403,14 +404,11 @@ public class GameManager : MonoBehaviour
             }
         }
 
-        // UnityEngine.Random.Range with int arguments excludes the upper bound, so Count - 1 never
-        // picks the last matching sector; with one matching sector it still returns 0. An empty
-        // list makes the index below throw.
-        int numSector = UnityEngine.Random.Range (0, tmpSektors.Count - 1);
+        // UnityEngine.Random.Range with int arguments excludes the upper bound, so any matching
+        // sector can be picked. An empty list makes the index below throw.
+        int numSector = UnityEngine.Random.Range (0, tmpSektors.Count);
         Routine[] sectorRoutine = tmpSektors [numSector].allRoutinesForSector;							
-        // Same exclusive upper bound: the last routine of the sector is never chosen, and a
-        // routine array of length 1 always yields index 0.
-        Routine oneRoutine = sectorRoutine [UnityEngine.Random.Range (0, sectorRoutine.Length - 1)];
+        Routine oneRoutine = sectorRoutine [UnityEngine.Random.Range (0, sectorRoutine.Length)];
         int pointPos = 0;
         clown.currentSektor = tmpSektors [numSector];
         clown.currentRoutine = oneRoutine;
@@ -422,6 +420,9 @@ public class GameManager : MonoBehaviour
         clown.transform.rotation = (clown.currentRoutine.points [clown.currentPoint]).transform.rotation;
 
         clown.EnteredPoint (pointPos);
+
+        BotDino dino = ((GameObject)Instantiate (Resources.Load ("Dino", typeof (GameObject)), spawnDinoPosition.position, Quaternion.identity)).GetComponent<BotDino> ();
+        dino.SetRandomRoutine ();
 
         Inventory.instance.CheckItemsInMyHouse ();
        
@@ -747,7 +748,7 @@ public class GameManager : MonoBehaviour
         Sektor sektorNow = allSectors.FirstOrDefault(g => g == currentSectorConn);
 
         Routine[] sektorRoutineNow = sektorNow.allRoutinesForSector;
-        Routine oneRoutine = sektorRoutineNow [UnityEngine.Random.Range (0, sektorRoutineNow.Length - 1)];
+        Routine oneRoutine = sektorRoutineNow [UnityEngine.Random.Range (0, sektorRoutineNow.Length)];
         int pointPos = 0;
 
         // Starts at 100, so if every routine point is 100 units or farther away, point 0 is kept.
@@ -775,7 +776,7 @@ public class GameManager : MonoBehaviour
             // one sector left always gives index 0.
             clown.currentSektor = tmpList [UnityEngine.Random.Range (0, tmpList.Count - 1)];
             sektorRoutineNow = clown.currentSektor.allRoutinesForSector;
-            oneRoutine = sektorRoutineNow [UnityEngine.Random.Range (0, sektorRoutineNow.Length - 1)];
+            oneRoutine = sektorRoutineNow [UnityEngine.Random.Range (0, sektorRoutineNow.Length)];
             clown.currentRoutine = oneRoutine;
             clown.currentPoint = 0;
 
@@ -795,7 +796,7 @@ public class GameManager : MonoBehaviour
     {
         if (playerSector == Room.none)
         {
-            clown.currentSektor = allSectors [UnityEngine.Random.Range (0, allSectors.Count - 1)];
+            clown.currentSektor = allSectors [UnityEngine.Random.Range (0, allSectors.Count)];
         }
         else if (playerSector == clown.currentSektor.room)
         {
@@ -1068,7 +1069,7 @@ public class GameManager : MonoBehaviour
         return allSectors [0];
     }
 
-    public void GotYouOnPlayer (bool onOff)
+    public void GotYouOnPlayer (bool onOff = true)
     {
         guiManager.FadeOutOrNot (onOff);
     }

@@ -147,6 +147,11 @@ public class Inventory : MonoBehaviour
         return null;
     }
 
+    void OnApplicationQuit ()
+    {
+        SaveItemsDataToPlayerPrefs();
+    }
+
     /// <summary>
     /// An empty list deletes the key instead of saving an empty array, so the next load takes the
     /// no-save branch.
@@ -229,7 +234,7 @@ public class Inventory : MonoBehaviour
     /// </summary>
     public void RemoveItemsFromList ()
     {
-        for (int i = 0; i < items.Count; i++)
+        for (int i = items.Count - 1; i >= 0; i--)
             Remove(items [i], unParent: true);
         GameManager.instance.CollectedItems.Clear();
         GameManager.instance.ItemInUse = null;

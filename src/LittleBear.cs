@@ -79,9 +79,8 @@ public class LittleBear : MonoBehaviour
 
         if (pathContainer != null) {
             if (pathContainer.childCount > 1) {
-                // The int Random.Range upper bound is exclusive, so with several paths the last
-                // child is never picked.
-                int tmpTimeline = Random.Range(0, pathContainer.childCount - 1);
+                // The int Random.Range upper bound is exclusive, so any path can be picked.
+                int tmpTimeline = Random.Range(0, pathContainer.childCount);
 
                 curve = pathContainer.GetChild(tmpTimeline).GetComponent<BezierCurve>();
             } else {

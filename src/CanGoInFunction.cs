@@ -1,0 +1,8 @@
+public enum CanGoInFunction
+{
+    none,
+    seePlayer,
+    resetInChase,
+    stayAndDelay,
+    stayAndDelayStreet
+}

@@ -1,0 +1,7 @@
+public enum ClownSideCollides
+{
+    none,
+    front,
+    back,
+    booth
+}

@@ -1,0 +1,5 @@
+public enum Enviroment
+{
+    inside,
+    outside
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class Flashlight : MonoBehaviour
+{
+    public Light flashLight;
+
+    public void LightSwitcher ()
+    {
+        flashLight.enabled = !flashLight.enabled;
+    }
+}

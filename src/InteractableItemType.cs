@@ -1,0 +1,5 @@
+public enum InteractableItemType
+{
+    Pickup,
+    Break
+}

@@ -1,0 +1,7 @@
+public enum ItemType
+{
+    None,
+    Throwable,
+    Flashlight,
+    Gun
+}

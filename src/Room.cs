@@ -1,0 +1,23 @@
+public enum Room
+{
+    none,
+    One_Hallway,
+    Outside_Garadge,
+    Outside_OpositeGaradge,
+    Outside_All,
+    InnerWindow,
+    Hallway,
+    LivingRoom,
+    LivingRoom_Forniture,
+    Dining1,
+    Dining2,
+    Kitchen,
+    GuestBedroom,
+    GuestBathroom,
+    ClownsBedroom,
+    ClownsLivingRoom,
+    SleepRoomOne,
+    SleepRoomTwo,
+    StudyRoom,
+    DinningRoom
+}

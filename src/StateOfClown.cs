@@ -1,0 +1,10 @@
+public enum StateOfClown
+{
+    inPoint,
+    inMove,
+    inChase,
+    inDoor,
+    inAlarm,
+    inChaseDontSee,
+    inStunned
+}
