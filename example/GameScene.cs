@@ -101,11 +101,11 @@ public static class GameScene
         Box(Make("WallWest", null, new Vector3(-3.1f, 1.5f, -50)), new Vector3(0.2f, 3, 6.4f));
         Box(Make("WallEast", null, new Vector3(3.1f, 1.5f, -50)), new Vector3(0.2f, 3, 6.4f));
 
-        Flashlight = PlaceItem("Flashlight", new Vector3(1.5f, 0.1f, -50));
-        DollHead = PlaceItem("Doll Head", new Vector3(-1.5f, 0.1f, -50));
-        BearGun = PlaceItem("Bear gun", new Vector3(0, 0.1f, -51.5f));
-        KeyItem = PlaceItem("Key", new Vector3(1.5f, 0.1f, -51.5f));
-        Toothbrush = PlaceItem("Toothbrush", new Vector3(-1.5f, 0.1f, -51.5f));
+        Flashlight = PlaceItem("Flashlight", new Vector3(1.2f, 0.1f, -50));
+        DollHead = PlaceItem("Doll Head", new Vector3(-1.2f, 0.1f, -50));
+        BearGun = PlaceItem("Bear gun", new Vector3(0, 0.1f, -51.2f));
+        KeyItem = PlaceItem("Key", new Vector3(1, 0.1f, -51));
+        Toothbrush = PlaceItem("Toothbrush", new Vector3(-1, 0.1f, -51));
 
         GameObject paths = Make("BearPaths");
         MakeCurve(paths, new Vector3(18, 0, -62), new Vector3(26, 0, -70), new Vector3(18, 0, -78));
@@ -196,7 +196,7 @@ public static class GameScene
         helper.controller = player.AddComponent<FirstPersonController>();
         GameObject camera = Make("Camera", player.transform, new Vector3(0, 0.6f, 0));
         helper.cam = camera.AddComponent<Camera>();
-        Make("Hand", camera.transform, new Vector3(0.25f, -0.3f, 0.6f));
+        Make("Hand", camera.transform, new Vector3(0.45f, -0.3f, 0.6f));
         Make("ItemCamera", camera.transform).AddComponent<Camera>();
         helper.camGround = Make("CamGround", player.transform, active: false);
         helper.camGround.AddComponent<Camera>();

@@ -14,8 +14,7 @@ namespace UnityEngine
         /// <summary>Drops the loaded scene: every object is destroyed, game time starts at 0.</summary>
         public static void NewScene()
         {
-            foreach (GameObject go in Scene.all) go.destroyed = true;
-            Scene.all.Clear();
+            foreach (GameObject go in Scene.all.Where(g => g.transform.parent == null).ToList()) Scene.DestroyTree(go);
             Scene.coroutines.Clear();
             Scene.invokes.Clear();
             Physics.contacts.Clear();

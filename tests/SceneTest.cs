@@ -24,9 +24,10 @@ public abstract class SceneTest
     protected static IReadOnlyList<string> Log => log;
 
     /// <summary>Builds the scene and runs its first frame (GameManager.Start sets the game up).</summary>
-    protected static void StartGame(bool introWatched = true)
+    protected static void StartGame(bool introWatched = true, bool keepPrefs = false)
     {
-        PlayerPrefs.DeleteAll();
+        if (!keepPrefs)
+            PlayerPrefs.DeleteAll();
         if (introWatched)
             PlayerPrefs.SetInt("IntroCinematicWatched", 1);
         Random.InitState(7);
