@@ -100,6 +100,9 @@ public static class GameScene
         Box(Make("WallSouth", null, new Vector3(0, 1.5f, -53.1f)), new Vector3(6.4f, 3, 0.2f));
         Box(Make("WallWest", null, new Vector3(-3.1f, 1.5f, -50)), new Vector3(0.2f, 3, 6.4f));
         Box(Make("WallEast", null, new Vector3(3.1f, 1.5f, -50)), new Vector3(0.2f, 3, 6.4f));
+        Box(Make("WallBear", null, new Vector3(14, 1.5f, -70)), new Vector3(0.2f, 3, 30));
+        Box(Make("WallDinoEast", null, new Vector3(-12, 1.5f, -60)), new Vector3(0.2f, 3, 50));
+        Box(Make("WallDinoNorth", null, new Vector3(-26, 1.5f, -35)), new Vector3(28, 3, 0.2f));
 
         Flashlight = PlaceItem("Flashlight", new Vector3(1.2f, 0.1f, -50));
         DollHead = PlaceItem("Doll Head", new Vector3(-1.2f, 0.1f, -50));
@@ -115,6 +118,7 @@ public static class GameScene
         bear.AddComponent<Rigidbody>().isKinematic = true;
         Make("eye", bear.transform, new Vector3(0, 0.2f, 0.25f));
         Make("Model", bear.transform).AddComponent<Animator>();
+        Make("link", bear.transform).AddComponent<UnityEngine.AI.NavMeshLink>();
         Bear = bear.AddComponent<LittleBear>();
         Bear.pathContainer = paths.transform;
 

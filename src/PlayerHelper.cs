@@ -15,6 +15,11 @@ public class PlayerHelper : MonoBehaviour
     public float speedOutside = 4f;
     private Enviroment enviroment;
 
+    void Start ()
+    {
+        ChangeSpeedAboveMust(enviroment);
+    }
+
     public void ChangeSpeedAbove (Enviroment env)
     {
         if (env != enviroment) {

@@ -62,5 +62,13 @@ public abstract class SceneTest
         Click(Gui.btnUse);
     }
 
+    /// <summary>Runs frames until the condition holds, at most the given game time.</summary>
+    protected static bool RunUntil(System.Func<bool> condition, float seconds)
+    {
+        for (float end = Time.time + seconds; Time.time < end; Host.Frame())
+            if (condition()) return true;
+        return condition();
+    }
+
     protected static void PlacePlayer(Vector3 position) => Game.player.transform.position = position;
 }

@@ -1,0 +1,253 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The clown and the dino: jobs 19 to 26, then the rules they rest on.</summary>
+public class BotTests : SceneTest
+{
+    /// <summary>Holds the clown still at a spot in the open hallway, facing +z.</summary>
+    static BotClown HoldClown(Vector3 at)
+    {
+        BotClown clown = StartWithClown();
+        clown.agent.enabled = false;
+        clown.transform.position = at;
+        clown.transform.rotation = Quaternion.identity;
+        return clown;
+    }
+
+    [Fact]
+    public void ClownWalksItsRoutineBroomsWhereAPointSaysAndTakesANewRoutine()
+    {
+        StartGame();
+        foreach (Routine routine in GameScene.Hallway.allRoutinesForSector)
+            routine.points[1].animationNameOnClownExit = ClownAnimState.brooming;
+        Host.Run(5.1f);
+        BotClown clown = Game.clown;
+        Point second = clown.currentRoutine.points[1];
+
+        Assert.True(RunUntil(() => clown.currentPoint == 1 && clown.clownLogicState == StateOfClown.inPoint, 10f));
+        Assert.True(Vector3.Distance(second.transform.position, clown.transform.position) < 0.3f);
+        Assert.True(clown.broom.activeSelf);
+        Assert.Equal(0.3f, clown.agent.speed);
+        Assert.Equal((int)ClownAnimState.brooming, clown.anim.GetInteger("AnimState"));
+
+        Assert.True(RunUntil(() => clown.currentSektor == GameScene.Street, 30f));
+        Assert.False(clown.broom.activeSelf);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void ClownChasesAPlayerItSeesAndSearchesWhenSightIsLost()
+    {
+        BotClown clown = HoldClown(new Vector3(0, 0, -70));
+        PlacePlayer(new Vector3(0, 1, -62));
+        Host.Run(0.1f);
+
+        Assert.Equal(StateOfClown.inChase, clown.clownLogicState);
+        Assert.Equal(2.3f, clown.agent.speed);
+        Assert.True(clown.pendrek.activeSelf);
+
+        PlacePlayer(new Vector3(0, 1, -50));
+        Host.Run(0.1f);
+        Assert.Equal(StateOfClown.inChaseDontSee, clown.clownLogicState);
+
+        clown.agent.enabled = true;
+        Assert.True(RunUntil(() => clown.clownLogicState == StateOfClown.inMove, 40f));
+        NoExceptions();
+    }
+
+    [Fact]
+    public void SightHasAConeWallsAZoneNeverSeenAndHiding()
+    {
+        BotClown clown = HoldClown(new Vector3(0, 0, -70));
+        PlacePlayer(new Vector3(5, 1, -65));
+        Assert.True(clown.GetMeEnemyInFront());
+        PlacePlayer(new Vector3(8, 1, -69));
+        Assert.False(clown.GetMeEnemyInFront());
+        PlacePlayer(new Vector3(0, 1, -50));
+        Assert.False(clown.GetMeEnemyInFront());
+
+        clown.transform.position = new Vector3(20, 0, -8);
+        PlacePlayer(new Vector3(20, 1, -4));
+        Assert.False(clown.GetMeEnemyInFront());
+
+        clown.transform.position = new Vector3(0, 0, -70);
+        PlacePlayer(new Vector3(0, 1, -65));
+        clown.HideUnhide(true);
+        Assert.False(clown.GetMeEnemyInFront());
+    }
+
+    [Fact]
+    public void ClownSensesAPlayerCloseBehindOnly()
+    {
+        BotClown clown = HoldClown(new Vector3(0, 0, -70));
+        PlacePlayer(new Vector3(0, 1, -74));
+        Host.Run(0.2f);
+        Assert.Equal(StateOfClown.inMove, clown.clownLogicState);
+
+        PlacePlayer(new Vector3(0, 1, -72));
+        Host.Run(0.2f);
+        Assert.Contains(clown.clownLogicState, new[] { StateOfClown.inChase, StateOfClown.inChaseDontSee });
+    }
+
+    [Fact]
+    public void CatchReachIsOnePointTwoMetresAndNotThroughAFloor()
+    {
+        BotClown clown = HoldClown(new Vector3(0, 0, -70));
+        PlacePlayer(new Vector3(0, 1, -65));
+        Host.Run(0.1f);
+        Assert.Equal(StateOfClown.inChase, clown.clownLogicState);
+
+        PlacePlayer(new Vector3(0, 1, -68.7f));
+        Host.Run(0.1f);
+        Assert.True(Game.gameIsRuning);
+        PlacePlayer(new Vector3(0, 2, -69.5f));
+        Host.Run(0.1f);
+        Assert.True(Game.gameIsRuning);
+
+        PlacePlayer(new Vector3(0, 1, -68.9f));
+        Host.Run(0.1f);
+        Assert.False(Game.gameIsRuning);
+    }
+
+    [Fact]
+    public void OnAnUnreachableSpotTheReachIsOnePointSevenMetres()
+    {
+        BotClown clown = HoldClown(new Vector3(0, 0, -70));
+        PlacePlayer(new Vector3(0, 1, -65));
+        Host.Run(0.1f);
+        NotAccesible place = GameScene.StreetSpot.GetComponent<NotAccesible>();
+        clown.notAccesible = place;
+        clown.transform.position = place.mySpot.position;
+        PlacePlayer(place.mySpot.position + new Vector3(0, 1, 1.5f));
+        Host.Frame();
+
+        Assert.False(Game.gameIsRuning);
+    }
+
+    [Fact]
+    public void LittleBearSeeingThePlayerCallsTheClown()
+    {
+        BotClown clown = StartWithClown();
+        Transform bear = GameScene.Bear.transform;
+        PlacePlayer(bear.position + bear.forward * 5 + Vector3.up * 0.7f);
+        Host.Run(0.4f);
+
+        Assert.Equal(StateOfClown.inAlarm, clown.clownLogicState);
+        Assert.True(bear.GetComponentInChildren<Animator>().GetBool("Die"));
+
+        StartWithClown();
+        Game.AlertMe(GameScene.Street, GameScene.Bear.gameObject);
+        Assert.False(GameScene.Bear.transform.Find("link").gameObject.activeSelf);
+        Assert.NotEqual(StateOfClown.inAlarm, Game.clown.clownLogicState);
+    }
+
+    [Fact]
+    public void HidingSwapsThePlayerForTheHidingCameraWithoutStackingHandlers()
+    {
+        BotClown clown = HoldClown(new Vector3(0, 0, -70));
+        HideMe wardrobe = GameScene.Wardrobe.GetComponent<HideMe>();
+        wardrobe.OnHideMe();
+        Assert.True(wardrobe.HidingCamera.activeSelf);
+        Assert.False(Game.player.activeSelf);
+        Assert.False(Gui.btnUse.gameObject.activeSelf);
+        PlacePlayer(new Vector3(0, 1, -65));
+        Assert.False(clown.GetMeEnemyInFront());
+
+        Game.RestartGame();
+        Assert.True(Game.player.activeSelf);
+        Assert.False(wardrobe.HidingCamera.activeSelf);
+
+        wardrobe.OnHideMe();
+        wardrobe.UnhideMe();
+        Assert.True(Game.player.activeSelf);
+        Assert.True(clown.GetMeEnemyInFront());
+        Gui.btnUse.gameObject.SetActive(false);
+        Game.RestartGame();
+        Assert.False(Gui.btnUse.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void ClownOpensDoorsCountsVisitsAndFollowsThePlayersSector()
+    {
+        BotClown clown = StartWithClown();
+        clown.transform.position = GameScene.Door.transform.position - Vector3.up;
+        Host.Frame();
+        Assert.Equal((int)ClownAnimState.openDoor, clown.anim.GetInteger("AnimState"));
+        Assert.Equal(clown.transform.position, clown.agent.destination);
+        Host.Run(0.1f);
+        Assert.Equal(clown.targetPoint.transform.position, clown.agent.destination);
+
+        clown.transform.position = new Vector3(7, 0, -65);
+        Host.Frame();
+        Assert.Equal(1, GameScene.Street.difficulty);
+
+        StartWithClown();
+        PlacePlayer(GameScene.Street.transform.position);
+        Host.Run(1.9f);
+        Assert.Equal(GameScene.Hallway, Game.clown.currentSektor);
+        Host.Run(0.2f);
+        Assert.Equal(GameScene.Street, Game.clown.currentSektor);
+    }
+
+    [Fact]
+    public void PlayerOutOfReachMakesTheChasingClownWaitOnItsSpot()
+    {
+        BotClown clown = HoldClown(new Vector3(0, 0, -30));
+        PlacePlayer(new Vector3(0, 1, -26));
+        Host.Run(0.1f);
+        Assert.Equal(StateOfClown.inChase, clown.clownLogicState);
+        clown.agent.enabled = true;
+
+        PlacePlayer(GameScene.StreetSpot.transform.position);
+        Vector3 spot = GameScene.StreetSpot.GetComponent<NotAccesible>().mySpot.position;
+        Assert.True(RunUntil(() => Vector3.Distance(clown.transform.position, spot) < 0.2f, 10f));
+        Host.Run(5f);
+        Assert.True(Vector3.Distance(clown.transform.position, spot) < 0.2f);
+        Assert.True(RunUntil(() => clown.clownLogicState == StateOfClown.inMove, 30f));
+        Assert.True(Game.gameIsRuning);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void StairsGroundAndWalkingSounds()
+    {
+        BotClown clown = StartWithClown();
+        clown.StairsUp();
+        Assert.Equal((int)ClownAnimState.stairsUp, clown.anim.GetInteger("AnimState"));
+        clown.StairsDown();
+        Assert.Equal((int)ClownAnimState.stairsDown, clown.anim.GetInteger("AnimState"));
+        clown.Wait();
+        Assert.Equal((int)ClownAnimState.idleWthroughWindow, clown.anim.GetInteger("AnimState"));
+        clown.FlatGround();
+        Assert.Equal((int)ClownAnimState.walk, clown.anim.GetInteger("AnimState"));
+
+        var heard = new System.Collections.Generic.List<Ground>();
+        clown.onClownChangedWalkingSound += g => heard.Add(g);
+        clown.ChangeSoundEnter(Ground.grass);
+        clown.ChangeSoundEnter(Ground.grass);
+        clown.ChangeSoundExit(Ground.grass);
+        Assert.Equal(new[] { Ground.grass, Ground.grass }, heard);
+    }
+
+    [Fact]
+    public void DinoPatrolsFromTheNearestPointAndBitesThePlayerItCatches()
+    {
+        StartWithClown();
+        BotDino dino = Object.FindObjectOfType<BotDino>();
+        Assert.Equal(0, dino.currentPoint);
+        Assert.Equal(StateOfClown.inMove, dino.dinoState);
+        Assert.True(RunUntil(() => dino.currentPoint == 1, 10f));
+
+        dino.agent.enabled = false;
+        dino.transform.rotation = Quaternion.identity;
+        PlacePlayer(dino.transform.position + new Vector3(0, 1, 4));
+        Host.Run(0.1f);
+        Assert.Equal(StateOfClown.inChase, dino.dinoState);
+        dino.agent.enabled = true;
+        Host.Run(2f);
+        Assert.Equal((int)DinoAnim.bitte, dino.anim.GetInteger("AnimState"));
+        Assert.Equal(5, Game.leftLives);
+        Assert.True(Gui.imgBloodScreen.gameObject.activeSelf);
+    }
+}
