@@ -250,4 +250,47 @@ public class BotTests : SceneTest
         Assert.Equal(5, Game.leftLives);
         Assert.True(Gui.imgBloodScreen.gameObject.activeSelf);
     }
+
+    [Fact]
+    public void RandomPicksReachTheLastSectorAndRoutine()
+    {
+        var spawnRoutines = new System.Collections.Generic.HashSet<int>();
+        for (int seed = 1; seed <= 8; seed++)
+        {
+            StartGame();
+            Random.InitState(seed);
+            Host.Run(5.1f);
+            spawnRoutines.Add(System.Array.IndexOf(GameScene.Hallway.allRoutinesForSector, Game.clown.currentRoutine));
+        }
+        Assert.Equal(GameScene.Hallway.allRoutinesForSector.Length, spawnRoutines.Count);
+
+        var sectors = new System.Collections.Generic.HashSet<Sektor>();
+        var routines = new System.Collections.Generic.HashSet<Routine>();
+        Game.ChangePlayerSector(Room.none);
+        Game.clown.transform.position = new Vector3(0, 0, -75);
+        for (int i = 0; i < 30; i++)
+        {
+            Game.SetRandomRoutine();
+            sectors.Add(Game.clown.currentSektor);
+            routines.Add(Game.clown.currentRoutine);
+        }
+        Assert.Equal(2, sectors.Count);
+        Assert.Contains(GameScene.Hallway.allRoutinesForSector.Last(), routines);
+        Assert.Contains(GameScene.Street.allRoutinesForSector.Last(), routines);
+    }
+
+    [Fact]
+    public void AfterARestartTheClownIsSentToThePlayersSector()
+    {
+        BotClown clown = StartWithClown();
+        clown.transform.position = new Vector3(0, 0, -65);
+        clown.transform.rotation = Quaternion.identity;
+        clown.agent.enabled = false;
+        PlacePlayer(new Vector3(0, 1, -64));
+        Host.Run(5.2f);
+
+        Assert.Equal(5, Game.leftLives);
+        Assert.Equal(GameScene.Hallway, clown.currentSektor);
+        Assert.Contains(clown.currentRoutine, GameScene.Hallway.allRoutinesForSector);
+    }
 }
