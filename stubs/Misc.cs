@@ -11,7 +11,7 @@ namespace UnityEngine
     public static class Time
     {
         internal static double now;
-        public static int frameCount { get; internal set; }
+        internal static int frameCount;
         public static float deltaTime => 0.02f;
         public static float time => (float)now;
         public static float timeSinceLevelLoad => (float)now;
@@ -157,7 +157,6 @@ namespace UnityEngine
         public bool loop;
         public bool isPlaying { get; private set; }
         public void Play() => isPlaying = clip != null;
-        public void PlayOneShot(AudioClip clip) { }
     }
 
     public class Light : Behaviour { }

@@ -55,18 +55,17 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public Vector3 velocity;
-        public float mass = 1f;
         public bool isKinematic;
         public bool useGravity = true;
         public CollisionDetectionMode collisionDetectionMode;
 
-        /// <summary>A force over one physics step of Time.deltaTime.</summary>
-        public void AddForce(Vector3 force) => velocity += force / mass * Time.deltaTime;
+        /// <summary>A force on a body of mass 1 over one physics step of Time.deltaTime.</summary>
+        public void AddForce(Vector3 force) => velocity += force * Time.deltaTime;
     }
 
     public static class Physics
     {
-        public const int DefaultRaycastLayers = ~(1 << 2);
+        const int DefaultRaycastLayers = ~(1 << 2);
         static readonly Vector3 gravity = new Vector3(0, -9.81f, 0);
         internal static readonly HashSet<(Collider, Collider)> contacts = new HashSet<(Collider, Collider)>();
 

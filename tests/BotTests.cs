@@ -20,7 +20,11 @@ public class BotTests : SceneTest
     {
         StartGame();
         foreach (Routine routine in GameScene.Hallway.allRoutinesForSector)
+        {
             routine.points[1].animationNameOnClownExit = ClownAnimState.brooming;
+            routine.points[2].animationNameStart = "Open";
+            routine.points[2].gameObject.AddComponent<Animation>();
+        }
         Host.Run(5.1f);
         BotClown clown = Game.clown;
         Point second = clown.currentRoutine.points[1];
@@ -30,6 +34,11 @@ public class BotTests : SceneTest
         Assert.True(clown.broom.activeSelf);
         Assert.Equal(0.3f, clown.agent.speed);
         Assert.Equal((int)ClownAnimState.brooming, clown.anim.GetInteger("AnimState"));
+
+        Assert.True(RunUntil(() => clown.currentPoint == 2 && clown.clownLogicState == StateOfClown.inPoint, 10f));
+        Assert.True(clown.currentRoutine.points[2].GetComponent<Animation>().IsPlaying("Open"));
+        Host.Run(0.9f);
+        Assert.Equal(StateOfClown.inPoint, clown.clownLogicState);
 
         Assert.True(RunUntil(() => clown.currentSektor == GameScene.Street, 30f));
         Assert.False(clown.broom.activeSelf);

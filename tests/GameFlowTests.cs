@@ -176,6 +176,10 @@ public class GameFlowTests : SceneTest
         PlacePlayer(GameScene.Street.transform.position);
         Host.Run(0.1f);
         Assert.Equal(helper.speedOutside, helper.controller.m_WalkSpeed);
+        Host.SetAxis("Vertical", 1);
+        Host.Run(1f);
+        Host.SetAxis("Vertical", 0);
+        Assert.Equal(GameScene.Street.transform.position.z + helper.speedOutside, Game.player.transform.position.z, 2);
 
         Game.ChangeEnviromentWindow(Enviroment.inside);
         Assert.Equal(helper.speedInside, helper.controller.m_WalkSpeed);
