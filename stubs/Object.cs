@@ -26,16 +26,8 @@ namespace UnityEngine
 
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Instantiate<Object>(original, position, rotation);
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            GameObject source = original as GameObject ?? (original as Component)?.gameObject;
-            if (source == null)
-                return (T)original.MemberwiseClone();
-            GameObject copy = Scene.Clone(source, position, rotation);
-            if (original is GameObject) return copy as T;
-            int index = source.components.IndexOf((Component)(object)original);
-            return (T)(object)copy.components[index];
-        }
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
+            (T)(Object)Scene.Clone((GameObject)(Object)original, position, rotation);
 
         public static void Destroy(Object obj)
         {
@@ -186,7 +178,7 @@ namespace UnityEngine
 
         public Quaternion localRotation { get => localRot; set => localRot = value.normalized; }
         public Vector3 localEulerAngles { get => localRot.eulerAngles; set => localRot = Quaternion.Euler(value); }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
+        public Vector3 eulerAngles => rotation.eulerAngles;
 
         public Vector3 position
         {
