@@ -5,16 +5,6 @@ using Xunit;
 /// <summary>The clown and the dino: jobs 19 to 26, then the rules they rest on.</summary>
 public class BotTests : SceneTest
 {
-    /// <summary>Holds the clown still at a spot in the open hallway, facing +z.</summary>
-    static BotClown HoldClown(Vector3 at)
-    {
-        BotClown clown = StartWithClown();
-        clown.agent.enabled = false;
-        clown.transform.position = at;
-        clown.transform.rotation = Quaternion.identity;
-        return clown;
-    }
-
     [Fact]
     public void ClownWalksItsRoutineBroomsWhereAPointSaysAndTakesANewRoutine()
     {
@@ -286,20 +276,5 @@ public class BotTests : SceneTest
         Assert.Equal(2, sectors.Count);
         Assert.Contains(GameScene.Hallway.allRoutinesForSector.Last(), routines);
         Assert.Contains(GameScene.Street.allRoutinesForSector.Last(), routines);
-    }
-
-    [Fact]
-    public void AfterARestartTheClownIsSentToThePlayersSector()
-    {
-        BotClown clown = StartWithClown();
-        clown.transform.position = new Vector3(0, 0, -65);
-        clown.transform.rotation = Quaternion.identity;
-        clown.agent.enabled = false;
-        PlacePlayer(new Vector3(0, 1, -64));
-        Host.Run(5.2f);
-
-        Assert.Equal(5, Game.leftLives);
-        Assert.Equal(GameScene.Hallway, clown.currentSektor);
-        Assert.Contains(clown.currentRoutine, GameScene.Hallway.allRoutinesForSector);
     }
 }

@@ -71,21 +71,12 @@ public class GameFlowTests : SceneTest
         Assert.Equal(GameScene.Hallway.crowSpot.position, Object.FindObjectOfType<Crow>().transform.position);
     }
 
-    /// <summary>Puts the player a metre in front of the clown, in its sight.</summary>
-    static void Meet(BotClown clown)
-    {
-        clown.transform.position = new Vector3(0, 0, -65);
-        clown.transform.rotation = Quaternion.identity;
-        clown.agent.enabled = false;
-        PlacePlayer(new Vector3(0, 1, -64));
-    }
-
     [Fact]
     public void CatchTakesALifeAndRestartsTheRound()
     {
-        BotClown clown = StartWithClown();
+        BotClown clown = HoldClown(new Vector3(0, 0, -65));
         GameScene.Hallway.sectorChangedAndWaiting = true;
-        Meet(clown);
+        PlacePlayer(new Vector3(0, 1, -64));
         Host.Run(0.1f);
 
         Assert.True(Gui.imgBloodScreen.gameObject.activeSelf);
@@ -98,6 +89,8 @@ public class GameFlowTests : SceneTest
         Assert.True(Game.gameIsRuning);
         Assert.False(Gui.imgBloodScreen.gameObject.activeSelf);
         Assert.Equal(StateOfClown.inMove, clown.clownLogicState);
+        Assert.Equal(GameScene.Hallway, clown.currentSektor);
+        Assert.Contains(clown.currentRoutine, GameScene.Hallway.allRoutinesForSector);
         Assert.False(GameScene.Hallway.sectorChangedAndWaiting);
         Assert.False(GameScene.Hallway.changedLook.activeSelf);
         NoExceptions();
@@ -106,9 +99,9 @@ public class GameFlowTests : SceneTest
     [Fact]
     public void LastLifeEndsInTheFailedScreen()
     {
-        BotClown clown = StartWithClown();
+        HoldClown(new Vector3(0, 0, -65));
         Game.leftLives = 1;
-        Meet(clown);
+        PlacePlayer(new Vector3(0, 1, -64));
         Host.Run(5.2f);
 
         Assert.Equal(0, Game.leftLives);

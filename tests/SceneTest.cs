@@ -44,6 +44,16 @@ public abstract class SceneTest
         return Game.clown;
     }
 
+    /// <summary>Starts the game and holds the clown still at a spot, facing +z.</summary>
+    protected static BotClown HoldClown(Vector3 at)
+    {
+        BotClown clown = StartWithClown();
+        clown.agent.enabled = false;
+        clown.transform.position = at;
+        clown.transform.rotation = Quaternion.identity;
+        return clown;
+    }
+
     protected static void NoExceptions() => Assert.DoesNotContain(log, l => l.StartsWith("Exception"));
 
     protected static void Click(Button button) => button.OnPointerClick(new PointerEventData());
