@@ -186,7 +186,7 @@ public static class GameScene
         GameObject gun = MakeItemPrefab(MakeItem(11, "Bear gun", ItemType.Gun), "Bear gun");
         Make("gunVrh", gun.transform, new Vector3(0, 0, 0.15f));
         MakeItemPrefab(MakeItem(30, "Poster", ItemType.None), "posteri_34").GetComponent<Rigidbody>().isKinematic = true;
-        Resources.Register("Items/LittleBear", MakeItem(17, "Teddy bear", ItemType.None));
+        Resources.Register("Items/LittleBear", MakeItemPrefab(MakeItem(17, "Teddy bear", ItemType.None), "Teddy bear").GetComponent<InteractableItem>().item);
 
         GameObject ammo = new GameObject();
         Resources.Register("Items/BearGunAmmo", ammo);

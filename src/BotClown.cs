@@ -1297,11 +1297,11 @@ public class BotClown : MonoBehaviour
         if (clownLogicState != StateOfClown.inChase && clownLogicState != StateOfClown.inStunned)
         {
             Debug.LogError("Alarm");
-            // Any pending routine step is stopped, so the clown does not resume walking in the
-            // middle of an alarm.
-            StopCoroutine(_moveCoroutine);
             if (currentSektor == where)
             {
+                // Any pending routine step is stopped, so the clown does not resume walking in the
+                // middle of an alarm.
+                StopCoroutine(_moveCoroutine);
                 alarmObject = alarm;
                 ChangeState(StateOfClown.inAlarm);
 

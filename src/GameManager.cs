@@ -54,6 +54,7 @@ public class GameManager : MonoBehaviour
     public CinematicTrigger cinematicTrigger;
 
     public BotClown clown;
+    public BotDino dino;
 
     public GameObject player;
 
@@ -293,7 +294,21 @@ public class GameManager : MonoBehaviour
             }
         }
 
+        Inventory.instance.onInventoryChanged += OnInventoryChanged;
         SetupGame ();
+    }
+
+    // An item removed with unParent leaves the hand as a drop leaves it.
+    void OnInventoryChanged (Item item, bool remove, bool unParent)
+    {
+        GameObject tmpGo = unParent ? FindCollectedObjectByID (item.ID) : null;
+        if (tmpGo != null)
+        {
+            tmpGo.transform.SetParent (null);
+            tmpGo.SetActive (true);
+            tmpGo.GetComponent<Rigidbody> ().isKinematic = false;
+            SetDefaultOrWaterLayer (tmpGo, 0);
+        }
     }
 
     void Init ()
@@ -421,7 +436,7 @@ public class GameManager : MonoBehaviour
 
         clown.EnteredPoint (pointPos);
 
-        BotDino dino = ((GameObject)Instantiate (Resources.Load ("Dino", typeof (GameObject)), spawnDinoPosition.position, Quaternion.identity)).GetComponent<BotDino> ();
+        dino = ((GameObject)Instantiate (Resources.Load ("Dino", typeof (GameObject)), spawnDinoPosition.position, Quaternion.identity)).GetComponent<BotDino> ();
         dino.SetRandomRoutine ();
 
         Inventory.instance.CheckItemsInMyHouse ();
@@ -562,6 +577,7 @@ public class GameManager : MonoBehaviour
         {
             findObject = false;
         }
+        interactableItem = null;
 
         if (guiManager.btnUse.gameObject.activeSelf)
         {
@@ -772,9 +788,8 @@ public class GameManager : MonoBehaviour
         {
             List<Sektor> tmpList = new List<Sektor> (allSectors);
             tmpList.Remove (tmpList.FirstOrDefault (g => g.room == sektorNow.room));
-            // Exclusive upper bound again: the last remaining sector is never picked; a list with
-            // one sector left always gives index 0.
-            clown.currentSektor = tmpList [UnityEngine.Random.Range (0, tmpList.Count - 1)];
+            // Exclusive upper bound again, so any remaining sector can be picked.
+            clown.currentSektor = tmpList [UnityEngine.Random.Range (0, tmpList.Count)];
             sektorRoutineNow = clown.currentSektor.allRoutinesForSector;
             oneRoutine = sektorRoutineNow [UnityEngine.Random.Range (0, sektorRoutineNow.Length)];
             clown.currentRoutine = oneRoutine;
@@ -992,6 +1007,7 @@ public class GameManager : MonoBehaviour
             guiManager.FadeOutOrNotRestart(true);
             ResetPlayer();
             clown.ResetMe();
+            dino.ResetMe();
             firstTimeTrigger.gameObject.SetActive(true);
             gameIsRuning = true;
             Restart();
@@ -1041,6 +1057,7 @@ public class GameManager : MonoBehaviour
             guiManager.FadeOutOrNotRestart(true);
             ResetPlayer();
             clown.ResetMe();
+            dino.ResetMe();
             firstTimeTrigger.gameObject.SetActive(true);
             gameIsRuning = true;
             Restart();

@@ -77,7 +77,7 @@ namespace UnityEngine
     /// <summary>Kept in a file in the user's config folder, as Unity does; written on Save and on quit.</summary>
     public static class PlayerPrefs
     {
-        static readonly string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "unity3d", "Game", "prefs.json");
+        static readonly string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create), "unity3d", "Game", "prefs.json");
         static Dictionary<string, string> prefs;
 
         static Dictionary<string, string> Prefs => prefs ??= File.Exists(file)

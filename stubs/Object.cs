@@ -250,7 +250,7 @@ namespace UnityEngine
         internal MonoBehaviour owner;
         internal IEnumerator routine;
         internal string methodName;
-        internal double resumeTime;
+        internal float waitStart, wait;
         internal int resumeFrame;
         internal bool done;
     }

@@ -244,13 +244,14 @@ namespace UnityEngine
                 return;
             }
             c.resumeFrame = Time.frameCount + 1;
-            c.resumeTime = c.routine.Current is WaitForSeconds w ? Time.now + w.seconds : 0;
+            c.waitStart = Time.timeSinceLevelLoad;
+            c.wait = c.routine.Current is WaitForSeconds w ? w.seconds : 0;
         }
 
         internal static void RunCoroutines()
         {
             foreach (Coroutine c in coroutines.ToList())
-                if (!c.done && Time.frameCount >= c.resumeFrame && Time.now >= c.resumeTime - 1e-4)
+                if (!c.done && Time.frameCount >= c.resumeFrame && Time.timeSinceLevelLoad - c.waitStart >= c.wait)
                     Step(c);
             coroutines.RemoveAll(c => c.done);
         }

@@ -139,6 +139,7 @@ public class BotTests : SceneTest
         Game.AlertMe(GameScene.Street, GameScene.Bear.gameObject);
         Assert.False(GameScene.Bear.transform.Find("link").gameObject.activeSelf);
         Assert.NotEqual(StateOfClown.inAlarm, Game.clown.clownLogicState);
+        Assert.True(RunUntil(() => Game.clown.currentPoint == 1, 10f));
     }
 
     [Fact]
@@ -248,6 +249,12 @@ public class BotTests : SceneTest
         Assert.Equal((int)DinoAnim.bitte, dino.anim.GetInteger("AnimState"));
         Assert.Equal(5, Game.leftLives);
         Assert.True(Gui.imgBloodScreen.gameObject.activeSelf);
+
+        Host.Run(5.1f);
+        Vector3 bitAt = dino.transform.position;
+        Assert.True(RunUntil(() => Vector3.Distance(bitAt, dino.transform.position) > 2f, 10f));
+        Assert.False(dino.camForEnd.gameObject.activeSelf);
+        NoExceptions();
     }
 
     [Fact]

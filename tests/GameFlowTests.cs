@@ -27,7 +27,7 @@ public class GameFlowTests : SceneTest
     public void AfterTheIntroTheClownComesOnAHallwayRoutine()
     {
         StartGame(introWatched: false);
-        Host.Run(10f);
+        Host.Run(10.02f);
         Assert.Equal(1, PlayerPrefs.GetInt("IntroCinematicWatched"));
         Assert.True(Game.pHelper.controller.m_canMove);
         Host.Run(4.9f);

@@ -30,9 +30,19 @@ public class ItemTests : SceneTest
     }
 
     [Fact]
-    public void UseWithKeyE()
+    public void UseWithKeyEOnlyWithinReach()
     {
         StartWithClown();
+        Face(GameScene.BearGun);
+        Host.Run(0.3f);
+        PlacePlayer(new Vector3(0, 1, -48.2f));
+        Face(GameScene.BearGun);
+        Host.Run(0.3f);
+        Host.PressKey(KeyCode.E);
+        Host.Frame();
+        Assert.Null(Game.ItemInUse);
+
+        PlacePlayer(new Vector3(0, 1, -50));
         Face(GameScene.KeyItem);
         Host.Run(0.3f);
         Host.PressKey(KeyCode.E);
@@ -279,6 +289,13 @@ public class ItemTests : SceneTest
         PickUp(GameScene.KeyItem);
 
         Inventory.RemoveItemsFromList();
+        foreach (GameObject item in new[] { GameScene.Flashlight, GameScene.KeyItem })
+        {
+            Assert.Null(item.transform.parent);
+            Assert.True(item.activeSelf);
+            Assert.False(item.GetComponent<Rigidbody>().isKinematic);
+            Assert.Equal(0, item.layer);
+        }
 
         Assert.Empty(Inventory.items);
         Assert.Empty(Game.CollectedItems);
