@@ -40,18 +40,20 @@ public class BotTests : SceneTest
     {
         BotClown clown = HoldClown(new Vector3(0, 0, -70));
         PlacePlayer(new Vector3(0, 1, -62));
-        Host.Run(0.1f);
+        Host.Run(0.12f);
 
         Assert.Equal(StateOfClown.inChase, clown.clownLogicState);
         Assert.Equal(2.3f, clown.agent.speed);
         Assert.True(clown.pendrek.activeSelf);
 
+        // Sight is lost at a time where the 16 s search, measured in float game time, comes out
+        // just under 16 s unless the wait resumes no earlier than the game measures it.
         PlacePlayer(new Vector3(0, 1, -50));
         Host.Run(0.1f);
         Assert.Equal(StateOfClown.inChaseDontSee, clown.clownLogicState);
 
-        clown.agent.enabled = true;
-        Assert.True(RunUntil(() => clown.clownLogicState == StateOfClown.inMove, 40f));
+        Assert.True(RunUntil(() => clown.clownLogicState == StateOfClown.inMove, 30f));
+        Assert.Contains(clown.currentRoutine, clown.currentSektor.allRoutinesForSector);
         NoExceptions();
     }
 
@@ -135,11 +137,12 @@ public class BotTests : SceneTest
         Assert.Equal(StateOfClown.inAlarm, clown.clownLogicState);
         Assert.True(bear.GetComponentInChildren<Animator>().GetBool("Die"));
 
-        StartWithClown();
+        clown = StartWithClown();
+        Assert.True(RunUntil(() => clown.currentPoint == 1 && clown.clownLogicState == StateOfClown.inPoint, 10f));
         Game.AlertMe(GameScene.Street, GameScene.Bear.gameObject);
         Assert.False(GameScene.Bear.transform.Find("link").gameObject.activeSelf);
-        Assert.NotEqual(StateOfClown.inAlarm, Game.clown.clownLogicState);
-        Assert.True(RunUntil(() => Game.clown.currentPoint == 1, 10f));
+        Assert.NotEqual(StateOfClown.inAlarm, clown.clownLogicState);
+        Assert.True(RunUntil(() => clown.currentPoint == 2, 10f));
     }
 
     [Fact]
