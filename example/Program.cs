@@ -28,7 +28,7 @@ public static class Program
                 Say("message: " + (message = label.text));
             if (!intro && game.cinematicTrigger.GetComponent<Animation>().IsPlaying("Intro"))
                 Say("the intro plays" + ((intro = true) && !game.pHelper.controller.m_canMove ? ", the player held still" : ""));
-            if (dino == null && (dino = UnityEngine.Object.FindObjectOfType<BotDino>()) != null)
+            if (dino == null && (dino = game.dino) != null)
                 Say($"clown made at {game.clown.transform.position} in {game.clown.currentSektor.room}, state {game.clown.clownLogicState}; dino made at {dino.transform.position}");
             GameObject crowObject = GameObject.Find("Crow(Clone)");
             if (!crow && crowObject != null && (crow = true))

@@ -237,7 +237,7 @@ public class BotTests : SceneTest
     public void DinoPatrolsFromTheNearestPointAndBitesThePlayerItCatches()
     {
         StartWithClown();
-        BotDino dino = Object.FindObjectOfType<BotDino>();
+        BotDino dino = Game.dino;
         Assert.Equal(0, dino.currentPoint);
         Assert.Equal(StateOfClown.inMove, dino.dinoState);
         Assert.True(RunUntil(() => dino.currentPoint == 1, 10f));
