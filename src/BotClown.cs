@@ -1522,8 +1522,8 @@ public class BotClown : MonoBehaviour
                 // would switch the work straight back off.
                 SetClownAnim("AnimState", ClownAnimState.brooming);
                 additionalWork = AdditionalWork.brooming;
-                // Brooming walks at 0.3. CheckAdditionalWorkOff sets speed 1 afterwards, not the
-                // environment default.
+                // Brooming walks at 0.3. CheckAdditionalWorkOff sets the speed for the state and
+                // environment afterwards.
                 agent.speed = 0.3f;
                 break;
             default:
@@ -1537,7 +1537,7 @@ public class BotClown : MonoBehaviour
         {
             case AdditionalWork.brooming:
                 broom.SetActive(false);
-                agent.speed = 1;
+                ChangeSpeed();
                 break;
             default:
                 break;
@@ -1616,13 +1616,14 @@ public class BotClown : MonoBehaviour
     {
         if (tmpEnvirro != enviroment)
         {
+            enviroment = tmpEnvirro;
             ChangeSpeed();
         }
     }
 
     void ChangeSpeed()
     {
-        if (enviroment == Enviroment.inside)
+        if (enviroment == Enviroment.outside)
         {
             if (clownLogicState == StateOfClown.inMove || clownLogicState == StateOfClown.inPoint)
             {

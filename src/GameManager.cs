@@ -561,6 +561,10 @@ public class GameManager : MonoBehaviour
                             ResetTmpState();
                         }
                     }
+                    else
+                    {
+                        ResetTmpState();
+                    }
                 }
             }
             catch (System.Exception)

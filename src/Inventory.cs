@@ -168,13 +168,13 @@ public class Inventory : MonoBehaviour
     }
 
     /// <summary>
-    /// Items spawn only when there are strictly more spawn points than saved items; otherwise none
-    /// spawn, but list changes are still enabled. Prefabs are loaded by NameStatic under
+    /// Items spawn only when there is a spawn point for each saved item; otherwise none spawn, but
+    /// list changes are still enabled. Prefabs are loaded by NameStatic under
     /// Resources/Items.
     /// </summary>
     void InstanciateItems ()
     {
-        if (itemsInMyHouse.Count < spawnPositionsForItems.Count) {
+        if (itemsInMyHouse.Count <= spawnPositionsForItems.Count) {
             for (int i = 0; i < itemsInMyHouse.Count; i++) {
                 string path = "Items/" + itemsInMyHouse[i].NameStatic;
                 GameObject obj = (GameObject)Resources.Load(path);

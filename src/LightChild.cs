@@ -25,7 +25,9 @@ public class LightChild : MonoBehaviour
         if (visible != onOrNot) {
             visible = onOrNot;
             gameObject.SetActive(visible);
-            lParent.ChangeChildLightState(this);
+            if (lParent != null) {
+                lParent.ChangeChildLightState(this);
+            }
         }
     }
 }
