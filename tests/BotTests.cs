@@ -18,6 +18,7 @@ public class BotTests : SceneTest
         Host.Run(5.1f);
         BotClown clown = Game.clown;
         Point second = clown.currentRoutine.points[1];
+        Assert.Equal(1.9f, clown.agent.speed);
 
         Assert.True(RunUntil(() => clown.currentPoint == 1 && clown.clownLogicState == StateOfClown.inPoint, 10f));
         Assert.True(Vector3.Distance(second.transform.position, clown.transform.position) < 0.3f);
@@ -32,6 +33,9 @@ public class BotTests : SceneTest
 
         Assert.True(RunUntil(() => clown.currentSektor == GameScene.Street, 30f));
         Assert.False(clown.broom.activeSelf);
+        // Through the door onto the street, the clown walks at the outside speed.
+        Assert.True(RunUntil(() => clown.transform.position.z > -40f, 30f));
+        Assert.Equal(2.5f, clown.agent.speed);
         NoExceptions();
     }
 

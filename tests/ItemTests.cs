@@ -20,7 +20,15 @@ public class ItemTests : SceneTest
         Assert.Equal("Flashlight", Gui.lblMessage.text);
         Assert.True(Gui.btnUse.gameObject.activeSelf);
 
-        Click(Gui.btnUse);
+        // Turned to the empty sky, the ray hits nothing: the Use button goes and E takes nothing.
+        Game.myCamera.transform.rotation = Quaternion.LookRotation(Vector3.up);
+        Host.Run(0.3f);
+        Assert.False(Gui.btnUse.gameObject.activeSelf);
+        Host.PressKey(KeyCode.E);
+        Host.Frame();
+        Assert.Null(Game.ItemInUse);
+
+        PickUp(GameScene.Flashlight);
 
         Assert.Equal("Flashlight", Inventory.items.Single().Name);
         Assert.Same(GameScene.Flashlight, Game.ItemInUse);
@@ -239,6 +247,15 @@ public class ItemTests : SceneTest
         Host.Run(5.1f);
         Vector3 spot = GameObject.Find("SpawnPositionsForItems").transform.GetChild(0).position;
         Assert.Contains(Object.FindObjectsOfType<InteractableItem>(), i => i.item.ID == 2 && Vector3.Distance(i.transform.position, spot) < 0.3f);
+
+        // As many saved items as spawn points: each still comes back on its own point.
+        Inventory.itemsInMyHouse = new[] { 0, 1, 2, 4, 11 }.Select(Inventory.GetItemClassByItemId).ToList();
+        Host.Quit();
+        StartGame(keepPrefs: true);
+        Host.Run(5.1f);
+        Transform points = GameObject.Find("SpawnPositionsForItems").transform;
+        for (int p = 0; p < points.childCount; p++)
+            Assert.Contains(Object.FindObjectsOfType<InteractableItem>(), i => Vector3.Distance(i.transform.position, points.GetChild(p).position) < 0.3f);
         NoExceptions();
     }
 

@@ -67,6 +67,14 @@ public class SmallScriptTests : SceneTest
         Assert.True(lights.gameObject.activeSelf);
         lights.SetStateFromAbove(false);
         Assert.False(lights.gameObject.activeSelf);
+
+        // A light whose parent is no LightParent switches alone.
+        GameObject lamp = new GameObject("Lamp");
+        lamp.transform.SetParent(new GameObject("Ceiling").transform);
+        LightChild lone = lamp.AddComponent<LightChild>();
+        Host.Frame();
+        lone.TurnThisLight(true);
+        Assert.True(lone.visible);
     }
 
     [Fact]
