@@ -1343,6 +1343,8 @@ public class BotClown : MonoBehaviour
     public void HitByThrowable()
     {
         AudioManager.instance.PlayEffect("Udarac u klovna");
+        // Any pending routine step is stopped, so the clown does not walk on while it is stunned.
+        StopCoroutine(_moveCoroutine);
         // The target is pinned to the clown's own position so that it stays put.
         // ResetDestinationCoroutine also skips the stunned state.
         targetPoint.transform.position = transform.position;

@@ -129,8 +129,10 @@ public class ItemTests : SceneTest
         Assert.True(GameScene.KeyItem.transform.position.y < inHand - 0.5f);
     }
 
-    [Fact]
-    public void ThrownItemStunsTheClownForThirtySeconds()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void ThrownItemStunsTheClownForThirtySeconds(bool waitsOnRoutinePoint)
     {
         BotClown clown = StartWithClown();
         PickUp(GameScene.DollHead);
@@ -139,6 +141,8 @@ public class ItemTests : SceneTest
         clown.transform.rotation = Quaternion.identity;
         PlacePlayer(new Vector3(0, 1, -52));
         Game.myCamera.transform.rotation = Quaternion.identity;
+        if (waitsOnRoutinePoint)
+            clown.EnteredPoint(1);
 
         Click(Gui.btnShoot);
         Assert.Equal("2", Gui.lblThrowCounter.text);
