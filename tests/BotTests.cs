@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The clown and the dino: jobs 19 to 26, then the rules they rest on.</summary>
+/// <summary>The clown and the dino: what they do, then the rules they rest on.</summary>
 public class BotTests : SceneTest
 {
     [Fact]

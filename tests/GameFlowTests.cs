@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Start and game flow: jobs 1 to 8.</summary>
+/// <summary>Start and game flow: setup, the intro, the crow, catches, the end of a game and the speed of the player.</summary>
 public class GameFlowTests : SceneTest
 {
     [Fact]

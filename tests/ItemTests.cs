@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-/// <summary>Items and inventory: jobs 9 to 18, then the rules they rest on.</summary>
+/// <summary>Items and inventory: what the player does with them, then the rules they rest on.</summary>
 public class ItemTests : SceneTest
 {
     static Inventory Inventory => Inventory.instance;

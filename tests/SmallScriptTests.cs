@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Small scripts: jobs 27 to 31.</summary>
+/// <summary>Small scripts: the little bear, lights, keys, the key-hole view and nails.</summary>
 public class SmallScriptTests : SceneTest
 {
     static BezierCurve[] Paths => Enumerable.Range(0, GameScene.Bear.pathContainer.childCount)
