@@ -847,7 +847,7 @@ public class BotDino : MonoBehaviour
         Vector3 prevPos = center + new Vector3(radius, 0, 0);
         for (int i = 0; i < 30; i++)
         {
-            float angle = (float)(i + 1) / 30.0f * Mathf.PI * 2.0f;
+            float angle = (i + 1) / 30.0f * Mathf.PI * 2.0f;
             Vector3 newPos = center + new Vector3(Mathf.Cos(angle) * radius, 0, Mathf.Sin(angle) * radius);
             Debug.DrawLine(prevPos, newPos, color);
             prevPos = newPos;
