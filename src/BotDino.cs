@@ -189,7 +189,7 @@ public class BotDino : MonoBehaviour
                                     StopClown();
                                     return;
                                 }
-                                SetClownAnim("AnimState", DinoAnim.idle);
+                                SetDinoAnim("AnimState", DinoAnim.idle);
                             }
                         }
                         else if (window != null)
@@ -202,7 +202,7 @@ public class BotDino : MonoBehaviour
                                     StopClown();
                                     return;
                                 }
-                                SetClownAnim("AnimState", DinoAnim.idle);
+                                SetDinoAnim("AnimState", DinoAnim.idle);
                             }
                         }
                     }
@@ -245,7 +245,7 @@ public class BotDino : MonoBehaviour
                                 StopClown();
                                 return;
                             }
-                            SetClownAnim("AnimState", DinoAnim.idle);
+                            SetDinoAnim("AnimState", DinoAnim.idle);
                         }
                     }
                     else if (window != null)
@@ -258,7 +258,7 @@ public class BotDino : MonoBehaviour
                                 StopClown();
                                 return;
                             }
-                            SetClownAnim("AnimState", DinoAnim.idle);
+                            SetDinoAnim("AnimState", DinoAnim.idle);
                         }
                     }
 
@@ -363,7 +363,7 @@ public class BotDino : MonoBehaviour
             {
                 if (transPos.position.z > -10)
                 {
-                    SetClownAnim("AnimState", DinoAnim.idle);
+                    SetDinoAnim("AnimState", DinoAnim.idle);
                     return;
                 }
 
@@ -501,7 +501,7 @@ public class BotDino : MonoBehaviour
             canSetDestination = true;
             // The zero vector marks "no target", which also pauses the unstick loop.
             targetPoint.transform.position = Vector3.zero;
-            SetClownAnim("AnimState", DinoAnim.idle);
+            SetDinoAnim("AnimState", DinoAnim.idle);
             StopCoroutine(StayAndDelay());
             canGo = CanGoInFunction.stayAndDelay;
             StartCoroutine(StayAndDelay());
@@ -528,7 +528,7 @@ public class BotDino : MonoBehaviour
                 }
                 canSetDestination = true;
                 targetPoint.transform.position = Vector3.zero;
-                SetClownAnim("AnimState", DinoAnim.idle);
+                SetDinoAnim("AnimState", DinoAnim.idle);
                 StopCoroutine(StayAndDelay());
                 canGo = CanGoInFunction.stayAndDelay;
                 StartCoroutine(StayAndDelay());
@@ -553,7 +553,7 @@ public class BotDino : MonoBehaviour
             {
                 canSetDestination = true;
                 targetPoint.transform.position = Vector3.zero;
-                SetClownAnim("AnimState", DinoAnim.idle);
+                SetDinoAnim("AnimState", DinoAnim.idle);
                 StopCoroutine(StayAndDelay());
                 canGo = CanGoInFunction.stayAndDelay;
                 StartCoroutine(StayAndDelay());
@@ -585,15 +585,15 @@ public class BotDino : MonoBehaviour
         currentPoint = pointPos;
         if (GameManager.instance.allPoints[currentPoint].animationNameOnDino != DinoAnim.none)
         {
-            SetClownAnim("AnimState", GameManager.instance.allPoints[currentPoint].animationNameOnDino);
+            SetDinoAnim("AnimState", GameManager.instance.allPoints[currentPoint].animationNameOnDino);
         }
         else if (GameManager.instance.allPoints[currentPoint].duration > 0)
         {
-            SetClownAnim("AnimState", DinoAnim.idle);
+            SetDinoAnim("AnimState", DinoAnim.idle);
         }
         else
         {
-            SetClownAnim("AnimState", DinoAnim.walk);
+            SetDinoAnim("AnimState", DinoAnim.walk);
         }
         // With an exit animation, the point's wait time is followed by the exit animation plus 1
         // more second before moving on. Without one, the next point follows straight after the
@@ -618,7 +618,7 @@ public class BotDino : MonoBehaviour
         yield return new WaitForSeconds(duration);
         if (GameManager.instance.allPoints[currentPoint].animationNameOnDinoExit != DinoAnim.none)
         {
-            SetClownAnim("AnimState", GameManager.instance.allPoints[currentPoint].animationNameOnDinoExit);
+            SetDinoAnim("AnimState", GameManager.instance.allPoints[currentPoint].animationNameOnDinoExit);
         }
         _moveCoroutine = StartCoroutine(NextPoint(1));
     }
@@ -649,14 +649,14 @@ public class BotDino : MonoBehaviour
             }
             canSetDestination = true;
             SetDestination(GameManager.instance.allPoints[currentPoint].transform);
-            SetClownAnim("AnimState", DinoAnim.walk);
+            SetDinoAnim("AnimState", DinoAnim.walk);
         }
         else
         {
             SetRandomRoutine();
         }
     }
-    void SetClownAnim(string nameOFAnim, DinoAnim DinoAnim)
+    void SetDinoAnim(string nameOFAnim, DinoAnim DinoAnim)
     {
         if (GameManager.instance.gameIsRuning)
         {
@@ -667,7 +667,7 @@ public class BotDino : MonoBehaviour
     /// Sets the animation even when gameIsRuning is false. StopClown needs this because it has
     /// already cleared that flag when it plays the bite animation.
     /// </summary>
-    void SetClownMustAnim(string nameOFAnim, DinoAnim DinoAnim)
+    void SetDinoMustAnim(string nameOFAnim, DinoAnim DinoAnim)
     {
 
         anim.SetInteger(nameOFAnim, (int)DinoAnim);
@@ -675,7 +675,7 @@ public class BotDino : MonoBehaviour
     public void Wait()
     {
 
-        SetClownAnim("AnimState", DinoAnim.idle);
+        SetDinoAnim("AnimState", DinoAnim.idle);
     }
     /// <summary>
     /// One sight test per start, see Update. A failed test turns a chase into inChaseDontSee rather
@@ -1023,16 +1023,16 @@ public class BotDino : MonoBehaviour
         {
             if (dinoState != StateOfClown.inChase && dinoState != StateOfClown.inAlarm && dinoState != StateOfClown.inChaseDontSee)
             {
-                SetClownAnim("AnimState", DinoAnim.walk);
+                SetDinoAnim("AnimState", DinoAnim.walk);
             }
             else
             {
-                SetClownAnim("AnimState", DinoAnim.run);
+                SetDinoAnim("AnimState", DinoAnim.run);
             }
         }
         else
         {
-            SetClownAnim("AnimState", DinoAnim.idle);
+            SetDinoAnim("AnimState", DinoAnim.idle);
         }
     }
 
@@ -1097,7 +1097,7 @@ public class BotDino : MonoBehaviour
     public void StopAndOpenDoor(Connector conn)
     {
         agent.SetDestination(transform.position);
-        SetClownAnim("AnimState", DinoAnim.roar);
+        SetDinoAnim("AnimState", DinoAnim.roar);
         StopCoroutine(DoorContinue());
         StartCoroutine(DoorContinue());
     }
@@ -1149,12 +1149,12 @@ public class BotDino : MonoBehaviour
         {
             case StateOfClown.inChase:
                 agent.speed = chaseSpeed;
-                SetClownAnim("AnimState", DinoAnim.run);
+                SetDinoAnim("AnimState", DinoAnim.run);
                 AudioManager.instance.PlayEffectFromFolder("Kada trci za tobom, pored koraka");
                 break;
             case StateOfClown.inChaseDontSee:
                 agent.speed = chaseSpeed;
-                SetClownAnim("AnimState", DinoAnim.run);
+                SetDinoAnim("AnimState", DinoAnim.run);
                 // Entering the search always arms SeePlayer. canGo must be seePlayer when its 2 s
                 // wait ends or it does nothing.
                 canGo = CanGoInFunction.seePlayer;
@@ -1226,7 +1226,7 @@ public class BotDino : MonoBehaviour
             destinationSpot = agent.destination;
             agent.SetDestination(transform.position);
             ChangeState(StateOfClown.inPoint);
-            SetClownMustAnim("AnimState", DinoAnim.bitte);
+            SetDinoMustAnim("AnimState", DinoAnim.bitte);
             GameManager.instance.StartGameOverEffect();
             // The voice line depends on whether lives remain: a catch line or the death line.
             if (GameManager.instance.leftLives > 0)
@@ -1246,8 +1246,8 @@ public class BotDino : MonoBehaviour
         }
     }
     /// <summary>
-    /// Revives after a catch. gameIsRuning must be true before SetRandomRoutine and SetClownAnim,
-    /// because SetClownAnim ignores calls while it is false.
+    /// Revives after a catch. gameIsRuning must be true before SetRandomRoutine and SetDinoAnim,
+    /// because SetDinoAnim ignores calls while it is false.
     /// </summary>
     public void ResetMe()
     {
@@ -1263,7 +1263,7 @@ public class BotDino : MonoBehaviour
         GameManager.instance.GotYouOnPlayer(false);
         AudioManager.instance.ChangeBackgroundSound("HELLO IT Level theme (outdoors)");
         SetRandomRoutine();
-        SetClownAnim("AnimState", DinoAnim.walk);
+        SetDinoAnim("AnimState", DinoAnim.walk);
         camForEnd.gameObject.SetActive(false);
         agent.enabled = true;
     }
@@ -1273,13 +1273,13 @@ public class BotDino : MonoBehaviour
         {
             StopCoroutine(coroutine);
         }
-        coroutine = StartCoroutine(ForceClownToFollowPlayer());
+        coroutine = StartCoroutine(ForceDinoToFollowPlayer());
     }
     /// <summary>
     /// After a 2 s delay, a patrolling or waiting dino picks a new route from where it stands. A
     /// chase is left alone.
     /// </summary>
-    IEnumerator ForceClownToFollowPlayer()
+    IEnumerator ForceDinoToFollowPlayer()
     {
 
         yield return new WaitForSeconds(2f);
